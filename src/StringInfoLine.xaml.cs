@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using AtokPh;
 
@@ -16,9 +17,14 @@ namespace AtokPh
         }
 
         /// <summary>
-        /// The image is set only when the DPI changes, so an item that never gets this event keeps
-        /// no head image.
+        /// The image is set when the line is loaded, with the DPI it is shown at, and again when
+        /// that DPI changes.
         /// </summary>
+        private void Image_Loaded(object sender, RoutedEventArgs e)
+        {
+            UpdateHeadImage(VisualTreeHelper.GetDpi(HeadImage).PixelsPerInchX);
+        }
+
         private void Image_DpiChanged(object sender, DpiChangedEventArgs e)
         {
             UpdateHeadImage(e.NewDpi.PixelsPerInchX);
