@@ -36,10 +36,12 @@ enum { F_TIME, F_KIND, F_COMMENT, F_BEFORE, F_TARGET, F_AFTER, F_APP, F_CANDIDAT
 typedef struct { int size; char **items; } List;
 typedef struct { int size; List **records; } History;
 
+/* The window's position or size: none until set. */
+typedef struct { bool set; int a, b; } Pair;
+
 typedef struct {
     int enabled, notification;
-    bool has_position, has_size;
-    int x, y, width, height;
+    Pair position, size;
     long long cleared;
 } Settings;
 
@@ -153,8 +155,8 @@ static Settings load_settings(void)
         if (!strcmp(key, "enabled")) fscanf(file, "%d", &s.enabled);
         else if (!strcmp(key, "notification")) fscanf(file, "%d", &s.notification);
         else if (!strcmp(key, "cleared")) fscanf(file, "%lld", &s.cleared);
-        else if (!strcmp(key, "position")) s.has_position = fscanf(file, "%d %d", &s.x, &s.y) == 2;
-        else if (!strcmp(key, "size")) s.has_size = fscanf(file, "%d %d", &s.width, &s.height) == 2;
+        else if (!strcmp(key, "position")) s.position.set = fscanf(file, "%d %d", &s.position.a, &s.position.b) == 2;
+        else if (!strcmp(key, "size")) s.size.set = fscanf(file, "%d %d", &s.size.a, &s.size.b) == 2;
     }
     fclose(file);
     return s;
@@ -168,8 +170,8 @@ static void save_settings(const Settings *aSettings)
     }
     fprintf(file, "enabled %d\nnotification %d\ncleared %lld\n",
             aSettings->enabled, aSettings->notification, aSettings->cleared);
-    if (aSettings->has_position) fprintf(file, "position %d %d\n", aSettings->x, aSettings->y);
-    if (aSettings->has_size) fprintf(file, "size %d %d\n", aSettings->width, aSettings->height);
+    if (aSettings->position.set) fprintf(file, "position %d %d\n", aSettings->position.a, aSettings->position.b);
+    if (aSettings->size.set) fprintf(file, "size %d %d\n", aSettings->size.a, aSettings->size.b);
     fclose(file);
 }
 
@@ -281,41 +283,29 @@ API void PH_SetNotiycationEnabled(int aEnabled)
 }
 
 /* The getters leave their arguments as they are until a value has been set. */
-API bool PH_GetProofWindowPosition(int *aX, int *aY)
+static bool get_pair(Pair aPair, int *aA, int *aB)
 {
-    Settings s = load_settings();
-    if (s.has_position) {
-        *aX = s.x;
-        *aY = s.y;
+    if (aPair.set) {
+        *aA = aPair.a;
+        *aB = aPair.b;
     }
-    return s.has_position;
+    return aPair.set;
 }
+
+API bool PH_GetProofWindowPosition(int *aX, int *aY) { return get_pair(load_settings().position, aX, aY); }
+API bool PH_GetProofWindowSize(int *aWidth, int *aHeight) { return get_pair(load_settings().size, aWidth, aHeight); }
 
 API void PH_SetProofWindowPosition(int aX, int aY)
 {
     Settings s = load_settings();
-    s.has_position = true;
-    s.x = aX;
-    s.y = aY;
+    s.position = (Pair){ true, aX, aY };
     save_settings(&s);
-}
-
-API bool PH_GetProofWindowSize(int *aWidth, int *aHeight)
-{
-    Settings s = load_settings();
-    if (s.has_size) {
-        *aWidth = s.width;
-        *aHeight = s.height;
-    }
-    return s.has_size;
 }
 
 API void PH_SetProofWindowSize(int aWidth, int aHeight)
 {
     Settings s = load_settings();
-    s.has_size = true;
-    s.width = aWidth;
-    s.height = aHeight;
+    s.size = (Pair){ true, aWidth, aHeight };
     save_settings(&s);
 }
 
