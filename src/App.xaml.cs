@@ -79,10 +79,11 @@ namespace AtokPh
                     if (arg.StartsWith(OPTION_EXEC_POSITION, StringComparison.CurrentCultureIgnoreCase))
                     {
                         string[] params_sep = arg.Substring(OPTION_EXEC_POSITION.Length).Split(',');
-                        if (2 == params_sep.Length)
+                        int arg_x, arg_y;
+                        if (2 == params_sep.Length && int.TryParse(params_sep[0], out arg_x) && int.TryParse(params_sep[1], out arg_y))
                         {
-                            x = int.Parse(params_sep[0]);
-                            y = int.Parse(params_sep[1]);
+                            x = arg_x;
+                            y = arg_y;
                         }
                     }
                 }
