@@ -78,7 +78,7 @@ namespace AtokPh
         /// </summary>
         [DllImport(ATOKPH_DLL)]
         [return: MarshalAs(UnmanagedType.LPWStr)]
-        public static extern string PH_GetRecordNeighbor(IntPtr aHandle, int aPosision);
+        public static extern string PH_GetRecordNeighbor(IntPtr aHandle, int aPosition);
 
         /// <summary>
         /// Returns a candidate list handle that may be zero. A nonzero handle must be freed with

@@ -233,10 +233,10 @@ API uint16_t *PH_GetRecordComment(void *aHandle) { return utf16(field(aHandle, F
 API int PH_GetRecordHistoryKind(void *aHandle) { return atoi(field(aHandle, F_KIND)); }
 API uint16_t *PH_GetRecordTarget(void *aHandle) { return utf16(field(aHandle, F_TARGET)); }
 
-API uint16_t *PH_GetRecordNeighbor(void *aHandle, int aPosision)
+API uint16_t *PH_GetRecordNeighbor(void *aHandle, int aPosition)
 {
-    if (aPosision == -1) return utf16(field(aHandle, F_BEFORE));
-    if (aPosision == 1) return utf16(field(aHandle, F_AFTER));
+    if (aPosition == -1) return utf16(field(aHandle, F_BEFORE));
+    if (aPosition == 1) return utf16(field(aHandle, F_AFTER));
     return NULL;
 }
 
