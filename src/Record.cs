@@ -113,7 +113,7 @@ namespace AtokPh
 
             // 日時
             long unixtime = AtokPhDll.PH_GetRecordTime(mHandle);
-            // Kind Unspecified: the value is treated as local time by ToLocalTime. For example,
+            // Kind Unspecified: ToLocalTime treats the value as UTC. For example,
             // unixtime 0 shows as 1970/01/01 00:00 shifted by the local offset.
             DateTime basetime = new DateTime(1970, 1, 1);
             mDateString = basetime.AddSeconds(unixtime).ToLocalTime().ToString("yyyy/MM/dd HH:mm");
